@@ -1,5 +1,4 @@
 using System;
-using ReignsScripts;
 using UnityEngine;
 
 namespace ReignsModels

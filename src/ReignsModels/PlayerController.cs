@@ -270,7 +270,7 @@ namespace ReignsModels
                     newSave.highestScore = data.highestScore;
                     newSave.timesSeenDeck = data.timesSeenDeck;
                     newSave.decksUnlocked = data.decksUnlocked;
-                    newSave.decksTerminated = data.decksUnlocked;
+                    newSave.decksTerminated = data.decksTerminated;
                     newSave.endingsSeen = data.endingsSeen;
 
                     CheckLegacySaves(newSave);

@@ -11,8 +11,8 @@ namespace ReignsModels {
         }
 
         /// <summary>
-        /// Keeps the first instance across scene loads and destroys later copies, but every copy
-        /// still registers a score callback below before being destroyed.
+        /// Keeps the first instance across scene loads and destroys later copies before they
+        /// register a score callback: a copy never finds its score text.
         /// </summary>
         void Start() {
             if(Instance == null) {
@@ -21,6 +21,7 @@ namespace ReignsModels {
             } else {
                 if(Instance != this) {
                     Destroy(gameObject);
+                    return;
                 }
             }
 

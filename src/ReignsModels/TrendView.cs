@@ -132,7 +132,7 @@ namespace ReignsModels {
                             break;
                         case "reveal":
                             // A positive reveal trend is flagged only by a MOST change to its
-                            // faction, a negative one only by LEAST; a zero value flags nothing.
+                            // faction, a negative one only by LOWEST; a zero value flags nothing.
                             if (tm.value > 0) {
                                 if(tm.resourceName == "Progressives" && modifiers[0] == Modifier.MOST || 
                                     tm.resourceName == "Conservatives" && modifiers[1] == Modifier.MOST || 
@@ -141,10 +141,10 @@ namespace ReignsModels {
                                     position.DOAnchorPos(new Vector2(0, 90), 0.2f);
                                 }
                             } else if (tm.value < 0) {
-                                if (tm.resourceName == "Progressives" && modifiers[0] == Modifier.LEAST ||
-                                    tm.resourceName == "Conservatives" && modifiers[1] == Modifier.LEAST ||
-                                    tm.resourceName == "Capitalists" && modifiers[2] == Modifier.LEAST ||
-                                    tm.resourceName == "Socialists" && modifiers[3] == Modifier.LEAST) {
+                                if (tm.resourceName == "Progressives" && modifiers[0] == Modifier.LOWEST ||
+                                    tm.resourceName == "Conservatives" && modifiers[1] == Modifier.LOWEST ||
+                                    tm.resourceName == "Capitalists" && modifiers[2] == Modifier.LOWEST ||
+                                    tm.resourceName == "Socialists" && modifiers[3] == Modifier.LOWEST) {
                                     position.DOAnchorPos(new Vector2(0, 90), 0.2f);
                                 }
                             }
