@@ -239,8 +239,6 @@ public class JobTests
         play.Do("left", "wait 1", "right", "wait 1", "left", "wait 1");
         var front = Play.Front.Name;
         QuitToMenu(play);
-
-        var again = new Play(play.DataPath);
         Assert.Equal("Continuar Mandato", Play.Text("Start Game Button/Text"));
         var state = Play.Save.state;
         var queue = state.CardQueue.ToList();
@@ -250,7 +248,7 @@ public class JobTests
         var trend = state.TrendName;
         Assert.Equal(front, queue[0]);
 
-        again.StartGame();
+        play.StartGame();
         Assert.Equal(front, Play.Front.Name);
         Assert.Equal(state.Score, ScoreModel.Instance.Score);
         Assert.Equal(factions, Scenes.Factions.Select(f => Play.Faction(f).Value));
@@ -260,7 +258,7 @@ public class JobTests
         DeckModel.Instance.ForEachAvailableDeck(d => live.Add(d.Name));
         Assert.Equal(decks, live.Where(d => d != "TrendDeck").OrderBy(d => d));
         Assert.All(seen, pair => Assert.True(Play.Save.timesSeenDeck[pair.Key] >= pair.Value));
-        Assert.Equal(0, again.ErrorCount);
+        Assert.Equal(0, play.ErrorCount);
     }
 
     [Fact]
