@@ -131,11 +131,10 @@ namespace UnityEngine
             return list;
         }
 
-        static bool Walk(Transform t, Action<Transform> visit)
+        static void Walk(Transform t, Action<Transform> visit)
         {
             visit(t);
             foreach (var child in t.children.ToList()) Walk(child, visit);
-            return true;
         }
 
         internal static GameObject Find(string name)
