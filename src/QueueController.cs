@@ -80,6 +80,9 @@ public class QueueController : MonoBehaviour
                     queueModel.AddToRandomUsed(randomDeck, randomName);
                 }
             }
+
+            // Records every later change to the restored queue in the save.
+            PlayerController.Instance.InitializeGameState();
         }
         else
         {
@@ -99,7 +102,7 @@ public class QueueController : MonoBehaviour
         queueModel.RegisterOnFirstCardChange((card) =>
         {
             // Saving whenever the head card changes keeps the stored queue in step with what the
-            // player sees.
+            // player sees; an answer saves again once its actions have run.
             PlayerController.Instance.UpdatePlayerSave();
         });
     }
@@ -300,11 +303,13 @@ public class QueueController : MonoBehaviour
         // it behind the new head card.
         QueueModel.Instance.RemoveCurrentCard();
         currentCard.DoLeftAction();
+        PlayerController.Instance.UpdatePlayerSave();
     }
     public void DoRightAction()
     {
         Card currentCard = QueueModel.Instance.GetCurrentCard();
         QueueModel.Instance.RemoveCurrentCard();
         currentCard.DoRightAction();
+        PlayerController.Instance.UpdatePlayerSave();
     }
 }

@@ -236,28 +236,32 @@ public class JobTests
         var play = new Play();
         Play.Save.timesPlayed = 2;
         play.StartGame();
-        play.Do("left", "wait 1", "right", "wait 1", "left", "wait 1");
+        play.Bring("UberxTaxi", "UberxTaxi: 1");
+        play.Do("left", "wait 1");
         var front = Play.Front.Name;
+        int month = ScoreModel.Instance.Score;
+        var factions = Scenes.Factions.Select(f => Play.Faction(f).Value).ToArray();
+        var trend = TrendModel.Instance.ActiveTrend.name;
+        var decks = new List<string>();
+        DeckModel.Instance.ForEachAvailableDeck(d => decks.Add(d.Name));
+        var seen = new Dictionary<string, int>(Play.Save.timesSeenDeck);
         QuitToMenu(play);
         Assert.Equal("Continuar Mandato", Play.Text("Start Game Button/Text"));
-        var state = Play.Save.state;
-        var queue = state.CardQueue.ToList();
-        var factions = new[] { state.Progressives, state.Conservatives, state.Capitalists, state.Socialists };
-        var decks = state.AvailableDecks.Keys.OrderBy(k => k).ToList();
-        var seen = new Dictionary<string, int>(Play.Save.timesSeenDeck);
-        var trend = state.TrendName;
-        Assert.Equal(front, queue[0]);
 
         play.StartGame();
         Assert.Equal(front, Play.Front.Name);
-        Assert.Equal(state.Score, ScoreModel.Instance.Score);
+        Assert.Equal(month, ScoreModel.Instance.Score);
         Assert.Equal(factions, Scenes.Factions.Select(f => Play.Faction(f).Value));
         Assert.Equal(trend, TrendModel.Instance.ActiveTrend.name);
         Assert.Equal(3, QueueModel.Instance.GetQueueSize());
+        Assert.Equal(3, Play.Save.state.CardQueue.Count);
         var live = new List<string>();
         DeckModel.Instance.ForEachAvailableDeck(d => live.Add(d.Name));
-        Assert.Equal(decks, live.Where(d => d != "TrendDeck").OrderBy(d => d));
+        Assert.Equal(decks.Where(d => d != "TrendDeck").OrderBy(d => d), live.Where(d => d != "TrendDeck").OrderBy(d => d));
         Assert.All(seen, pair => Assert.True(Play.Save.timesSeenDeck[pair.Key] >= pair.Value));
+        play.Do("right", "wait 1");
+        Assert.Equal("UberxTaxi: reação", Play.Front.Name);
+        play.Do("left", "wait 1", "right", "wait 1");
         Assert.Equal(0, play.ErrorCount);
     }
 

@@ -216,6 +216,22 @@ public class RuleTests
     }
 
     [Fact]
+    public void AResumedQueueIsRefilledAndTheNewCardIsSaved()
+    {
+        var play = new Play();
+        play.StartGame();
+        play.Do("left", "wait 1", "click MenuBar/Quit Button", "click Top Menu/Quit Menu/Yes Button", "wait 0.5");
+        // A save with one card short, as one written while an answer was being taken.
+        var state = Play.Save.state;
+        state.QuestsPerQuestline[state.CardQueue.Last.Value.Split(':')[0]]--;
+        state.CardQueue.RemoveLast();
+        play.StartGame();
+        Assert.Equal(3, state.CardQueue.Count);
+        play.Do("left", "wait 1", "left", "wait 1", "left", "wait 1");
+        Assert.Equal(0, play.ErrorCount);
+    }
+
+    [Fact]
     public void AnUnreadableSaveIsReplacedByANewOne()
     {
         var folder = Directory.CreateTempSubdirectory("game-test").FullName;

@@ -144,7 +144,11 @@ namespace ReignsModels
             { 
                 if(gameState.CardsDictionary.ContainsKey(card.Name))
                 {
-                    gameState.CardQueue.AddFirst(card.Name);
+                    // Behind the card on display, as QueueModel.AddCardToQueueAsNext puts it.
+                    if(gameState.CardQueue.First != null)
+                        gameState.CardQueue.AddAfter(gameState.CardQueue.First, card.Name);
+                    else
+                        gameState.CardQueue.AddFirst(card.Name);
                 }
             });
             queueModel.RegisterOnCardAddedLastCb((card) => 

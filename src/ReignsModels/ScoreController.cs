@@ -19,7 +19,6 @@ namespace ReignsModels
             if(gameState.Active) 
             {
                 ScoreModel.Instance.Score = PlayerModel.Instance.Save.state.Score;
-                PlayerController.Instance.InitializeGameState();
             }
             else
             {
