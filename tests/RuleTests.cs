@@ -232,6 +232,23 @@ public class RuleTests
     }
 
     [Fact]
+    public void ACardQueuedNextWhileATrendCardShowsIsSavedInFront()
+    {
+        var play = new Play();
+        Play.Save.timesPlayed = 2;
+        play.StartGame();
+        play.Bring("UberxTaxi", "UberxTaxi: 1");
+        TrendController.Instance.SetTrend("Onda Verde");
+        QueueController.Instance.AddTrendCardToQueue();
+        play.Do("left", "wait 1", "left", "wait 1");
+        Assert.Equal("UberxTaxi: reação", Play.Save.state.CardQueue.First.Value);
+        play.Do("click MenuBar/Quit Button", "click Top Menu/Quit Menu/Yes Button", "wait 0.5");
+        play.StartGame();
+        Assert.Equal("UberxTaxi: reação", Play.Front.Name);
+        Assert.Equal(0, play.ErrorCount);
+    }
+
+    [Fact]
     public void AnUnreadableSaveIsReplacedByANewOne()
     {
         var folder = Directory.CreateTempSubdirectory("game-test").FullName;

@@ -144,8 +144,9 @@ namespace ReignsModels
             { 
                 if(gameState.CardsDictionary.ContainsKey(card.Name))
                 {
-                    // Behind the card on display, as QueueModel.AddCardToQueueAsNext puts it.
-                    if(gameState.CardQueue.First != null)
+                    // Behind the card on display, as QueueModel.AddCardToQueueAsNext puts it, when the save
+                    // records that card; a trend card on display is not recorded, so the new card goes first.
+                    if(gameState.CardQueue.First != null && gameState.CardsDictionary.ContainsKey(queueModel.GetCurrentCard().Name))
                         gameState.CardQueue.AddAfter(gameState.CardQueue.First, card.Name);
                     else
                         gameState.CardQueue.AddFirst(card.Name);
