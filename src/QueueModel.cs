@@ -187,11 +187,11 @@ public class QueueModel : MonoBehaviour
         DeckJson deckSelected = DeckModel.Instance.RetrieveDeckJson(randomDeck.Name);
 
         // Requires at least one name already used for this deck; otherwise the lookup throws. The
-        // loop keeps drawing until it finds a name not in the list, and would not end if every
-        // name were listed.
+        // loop keeps drawing until it finds a name not in the list; a deck of one card gives its
+        // only name again.
         string str = RandomUsed[randomDeck][0];
 
-        while (RandomUsed[randomDeck].Contains(str))
+        while (RandomUsed[randomDeck].Contains(str) && RandomUsed[randomDeck].Count < deckSelected.cards.Length)
         {
             str = deckSelected.cards[UnityEngine.Random.Range(0, deckSelected.cards.Length)].name;
         }

@@ -25,6 +25,8 @@ public class ResourceTutorialView : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        // A copy destroyed in Start still gets this frame's Update, and must not wire the canvas too.
+        if (Instance != this) return;
         // The canvas is looked up lazily and listeners are wired once per canvas; after a scene
         // change the old canvas reference becomes null, so the new canvas gets wired again.
         if(canvas == null)

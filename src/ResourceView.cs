@@ -157,8 +157,8 @@ public class ResourceView : MonoBehaviour
         var resource = ResourceModel.Instance.GetResource(resourceString);
         Image resourceImage = resourceRectTransform.Find("Icon/Fill").GetComponent<Image>();
         float totalTime = 0f;
-        // Read when the coroutine starts, so a second update during the animation starts another
-        // coroutine toward the newer value.
+        // Read again after each step, so a bar still animating when a newer update starts another
+        // coroutine heads for the newer value and the two do not pull against each other.
         float treshold = resource.Value / 100f;
 
         // Change the color of the fill icon
@@ -179,6 +179,7 @@ public class ResourceView : MonoBehaviour
             totalTime += 0.05f;
 
             yield return new WaitForSeconds(0.05f);
+            treshold = resource.Value / 100f;
         }
 
         // Snaps to the exact target because the 0.01 steps can overshoot it.
@@ -219,6 +220,7 @@ public class ResourceView : MonoBehaviour
             totalTime += 0.05f;
 
             yield return new WaitForSeconds(0.05f);
+            treshold = resource.Value / 100f;
         }
 
         resourceImage.fillAmount = treshold;

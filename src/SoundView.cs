@@ -195,9 +195,8 @@ public class SoundView : MonoBehaviour
 
             while (audioSource.volume < endVolume)
             {
-                // Adds 1/fadeTime per second, so a 0.5-volume sound with a 2 s fade reaches full
-                // in about 1 s.
-                audioSource.volume += Time.deltaTime / fadeTime;
+                // Scaled by the end volume so the fade lasts about fadeTime whatever the level.
+                audioSource.volume += endVolume * Time.deltaTime / fadeTime;
 
                 yield return null;
             }

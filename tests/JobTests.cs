@@ -31,6 +31,8 @@ public class JobTests
         QuitToMenu(play);
         Assert.Equal(Scenes.Main, Engine.ActiveScene);
         Assert.Equal(1, Count(play, "[analytics] initialize"));
+        Assert.Equal(10, Play.Canvas.Find("Background").childCount);
+        Assert.Single(play.Do("click Start Game Button").Split('\n'), l => l == "[audio] play ButtonClick");
         Assert.Equal(0, play.ErrorCount);
     }
 
@@ -117,6 +119,11 @@ public class JobTests
         Assert.Equal(Play.Faction("Progressives").Value / 100f, up.fillAmount);
         Assert.Equal(Play.Faction("Conservatives").Value + "%", Play.Text("ResourceBar/Conservatives/Percent"));
         Assert.NotEqual(Color.green, up.color);
+        Play.Faction("Progressives").SetResource(80);
+        play.Do("wait 0.2");
+        Play.Faction("Progressives").SetResource(30);
+        play.Do("wait 3");
+        Assert.Equal(0.3f, up.fillAmount);
 
         Play.Faction("Socialists").SetResource(100);
         Play.Faction("Capitalists").SetResource(0);
@@ -194,10 +201,13 @@ public class JobTests
     {
         var play = new Play();
         play.StartGame();
+        QuitToMenu(play);
+        play.StartGame();
         play.Bring("Educacao", "Educacao: 1");
         ScoreModel.Instance.Score = 95;
         play.Do("left", "wait 1", "right", "wait 1");
         Assert.Equal("Dois Mandatos", Play.Front.Name);
+        Assert.Single(Play.Save.state.CardQueue, "Dois Mandatos");
         var said = play.Do("left", "wait 0.5");
         Assert.Contains("[analytics] progression Complete Game score 97", said);
         Assert.Contains("Dois Mandatos", Play.Save.endingsSeen);
@@ -285,6 +295,18 @@ public class JobTests
         Assert.Equal(3, Play.Save.timesPlayed);
         Assert.Equal(new[] { "Dois Mandatos" }, Play.Save.endingsSeen);
         Assert.Equal(0, play.ErrorCount);
+
+        // A legacy save from before the endings: two terms played unlock that ending.
+        legacy.endingsSeen = null;
+        legacy.highestScore = 96;
+        using (var file = File.Create(Path.Combine(folder, "playerInfo.dat")))
+            new BinaryFormatter().Serialize(file, legacy);
+        var older = new Play(folder);
+        Assert.Equal(3, Play.Save.timesPlayed);
+        Assert.Equal(new[] { "Dois Mandatos" }, Play.Save.endingsSeen);
+        older.Do("click Gallery Button");
+        Assert.Equal("Dois Mandatos", Play.Canvas.Find("Top Menu/Gallery View/Viewport/Content").GetChild(0).Find("Text").GetComponent<Text>().text);
+        Assert.Equal(0, older.ErrorCount);
     }
 
     [Fact]
@@ -339,6 +361,11 @@ public class JobTests
         Assert.Contains("[audio] play Theme", again.Do("click Top Menu/Control Options/Music Button"));
         Assert.Equal("Desativar Música", Play.Text("Top Menu/Control Options/Music Button/Text"));
         Assert.Equal(1, PlayerPrefs.GetInt("music"));
+
+        again.StartGame();
+        QuitToMenu(again);
+        again.Do("click Top Menu/Control Options/Music Button");
+        Assert.Equal("Ativar Música", Play.Text("Top Menu/Control Options/Music Button/Text"));
     }
 
     [Fact]
@@ -360,6 +387,10 @@ public class JobTests
         Assert.True(Play.Flag("Resource Tutorial"));
         play.Do("click Resource Tutorial", "left");
         Assert.NotSame(card, Play.Front);
+
+        QuitToMenu(play);
+        play.Do("click MenuBar/Info Button");
+        Assert.True(Play.Flag("Resource Tutorial"));
     }
 
     [Fact]
@@ -454,7 +485,7 @@ public class JobTests
         Assert.Contains("UberxTaxi: 1 > UberxTaxi: reação (1)(React) Regular os aplicativos", links);
         Assert.Contains("DividasBrasileiros: 1 > NomeLimpo: 1 (Parameter) dividas", links);
         Assert.Contains("LimpaLento: 2 > LimpaLento: 1 (Terminate) LimpaLento", links);
-        Assert.Contains("Agressivo: 2 > JogosVorazes: 1 (Terminate) JogosVorazes", links);
+        Assert.Contains("Agressivo: 2 > JogosVorazes: 1 (Terminate) JogosVorazes / (Terminate) JogosVorazes", links);
         Assert.Contains("Ursal: 1 > JogosVorazes: 1 (Close) JogosVorazes", links);
         Assert.Contains("Reeleição > Segundo Mandato Progressista: 1 (Parameter) reeleito-progressista", links);
         Assert.Contains("Reelection > Reeleição reelection", links);

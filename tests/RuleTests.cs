@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using ReignsModels;
 using UnityEngine;
 using Xunit;
@@ -213,6 +214,15 @@ public class RuleTests
         Assert.Equal(others[1], queue.GetNewRandomCardName(deck));
         queue.AddToRandomUsed(deck, others[1]);
         Assert.Equal(new[] { others[1] }, Play.Save.state.RandomUsed["RandomSocialist"]);
+
+        // A random deck of one card gives that card again.
+        var json = DeckModel.Instance.RetrieveDeckJson("RandomCapitalist");
+        json.cards = json.cards.Take(1).ToArray();
+        var single = DeckModel.Instance.GetAvailableDeck("RandomCapitalist");
+        queue.AddToRandomUsed(single, json.cards[0].name);
+        var draw = Task.Run(() => queue.GetNewRandomCardName(single));
+        Assert.True(draw.Wait(2000));
+        Assert.Equal(json.cards[0].name, draw.Result);
     }
 
     [Fact]

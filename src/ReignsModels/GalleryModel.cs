@@ -14,7 +14,7 @@ namespace ReignsModels
         public List<KeyValuePair<CardImageData, bool>> endingList;
 
         // Use this for initialization
-        void Start()
+        void Awake()
         {
             Instance = this;
             ResetEndings();

@@ -38,6 +38,8 @@ namespace ReignsModels {
         }
 
         void Update() {
+            // A copy destroyed in Start still gets this frame's Update, and must not wire the canvas too.
+            if (Instance != this) return;
             // A null canvas means a scene was just loaded (the old canvas was destroyed), so this
             // branch runs once per scene load and re-binds everything.
             if (canvas == null) {

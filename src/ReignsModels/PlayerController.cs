@@ -244,9 +244,9 @@ namespace ReignsModels
                     PlayerSave10112 data = (PlayerSave10112)bf.Deserialize(file);
                     file.Close();
                     
+                    PlayerModel.Instance.LoadSave(data);
                     CheckLegacySaves(data);
                     NormalizeSave(data);
-                    PlayerModel.Instance.LoadSave(data);
                     DebugSave(data);
                 }
                 catch (Exception e)
@@ -278,9 +278,9 @@ namespace ReignsModels
                     newSave.decksTerminated = data.decksTerminated;
                     newSave.endingsSeen = data.endingsSeen;
 
+                    PlayerModel.Instance.LoadSave(newSave);
                     CheckLegacySaves(newSave);
                     NormalizeSave(newSave);
-                    PlayerModel.Instance.LoadSave(newSave);
                     DebugSave(newSave);
                 }
                 catch (Exception e)
@@ -322,7 +322,9 @@ namespace ReignsModels
                 save.endingsSeen = new List<string>();
                 if(save.highestScore >= 96) {
                     save.endingsSeen.Add("Dois Mandatos");
-                    GalleryController.Instance.UpdateGallery();
+                    // The gallery reads the loaded save; one that has not started yet reads it then.
+                    if(GalleryController.Instance != null)
+                        GalleryController.Instance.UpdateGallery();
                 }
             }
             if(save.state == null) 

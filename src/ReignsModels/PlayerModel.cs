@@ -21,7 +21,7 @@ namespace ReignsModels
         public PlayerSave10112 Save { get; private set; }
 
         // Use this for initialization
-        void Start()
+        void Awake()
         {
             if (Instance == null)
             {

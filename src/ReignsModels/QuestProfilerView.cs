@@ -181,13 +181,11 @@ namespace ReignsModels
 
             if (action.addParameter != null) {
                 foreach (DeckJson parameterDeck in parameterToDeck[action.addParameter]) {
-                    // Existing links are matched against the parameter name, while new links
-                    // target the first card of each deck needing it, so one link per such deck is
-                    // added.
-                    if (dgmlModel.Links.Exists(link => link.Source == card.name && link.Target == action.addParameter)) {
-                        var existingLink = dgmlModel.Links.Find(link => link.Source == card.name && link.Target == action.addParameter);
+                    // Links target the first card of each deck needing the parameter.
+                    if (dgmlModel.Links.Exists(link => link.Source == card.name && link.Target == parameterDeck.cards[0].name)) {
+                        var existingLink = dgmlModel.Links.Find(link => link.Source == card.name && link.Target == parameterDeck.cards[0].name);
                         existingLink.Label = existingLink.Label + " / (Parameter) " + action.addParameter;
-                        dgmlModel.Links.Find(link => link.Source == card.name && link.Target == action.addParameter).Stroke = "#00C8C8";
+                        dgmlModel.Links.Find(link => link.Source == card.name && link.Target == parameterDeck.cards[0].name).Stroke = "#00C8C8";
                     } else {
                         dgmlModel.AddLink(new DGMLWriter.Link(card.name, parameterDeck.cards[0].name, "(Parameter) " + action.addParameter, "#00C8C8"));
                     }
@@ -195,10 +193,10 @@ namespace ReignsModels
             }
 
             if (action.terminateDeck != null) {
-                if (dgmlModel.Links.Exists(link => link.Source == card.name && link.Target == action.terminateDeck)) {
-                    var existingLink = dgmlModel.Links.Find(link => link.Source == card.name && link.Target == action.terminateDeck);
+                if (dgmlModel.Links.Exists(link => link.Source == card.name && link.Target == deckNameToFirstCard[action.terminateDeck])) {
+                    var existingLink = dgmlModel.Links.Find(link => link.Source == card.name && link.Target == deckNameToFirstCard[action.terminateDeck]);
                     existingLink.Label = existingLink.Label + " / (Terminate) " + action.terminateDeck;
-                    dgmlModel.Links.Find(link => link.Source == card.name && link.Target == action.terminateDeck).Stroke = "#FF0030";
+                    dgmlModel.Links.Find(link => link.Source == card.name && link.Target == deckNameToFirstCard[action.terminateDeck]).Stroke = "#FF0030";
                 } else {
                     // Terminate and close links point to the target deck's first card; an unknown
                     // deck name throws.
@@ -208,10 +206,10 @@ namespace ReignsModels
 
             if (action.terminateDecks != null) {
                 foreach (string deckToTerminate in action.terminateDecks) {
-                    if (dgmlModel.Links.Exists(link => link.Source == card.name && link.Target == deckToTerminate)) {
-                        var existingLink = dgmlModel.Links.Find(link => link.Source == card.name && link.Target == deckToTerminate);
+                    if (dgmlModel.Links.Exists(link => link.Source == card.name && link.Target == deckNameToFirstCard[deckToTerminate])) {
+                        var existingLink = dgmlModel.Links.Find(link => link.Source == card.name && link.Target == deckNameToFirstCard[deckToTerminate]);
                         existingLink.Label = existingLink.Label + " / (Terminate) " + deckToTerminate;
-                        dgmlModel.Links.Find(link => link.Source == card.name && link.Target == deckToTerminate).Stroke = "#FF0030";
+                        dgmlModel.Links.Find(link => link.Source == card.name && link.Target == deckNameToFirstCard[deckToTerminate]).Stroke = "#FF0030";
                     } else {
                         dgmlModel.AddLink(new DGMLWriter.Link(card.name, deckNameToFirstCard[deckToTerminate], "(Terminate) " + deckToTerminate, "#FF0030"));
                     }
@@ -220,10 +218,10 @@ namespace ReignsModels
 
             if (action.closeDecks != null) {
                 foreach (string deckToClose in action.closeDecks) {
-                    if (dgmlModel.Links.Exists(link => link.Source == card.name && link.Target == deckToClose)) {
-                        var existingLink = dgmlModel.Links.Find(link => link.Source == card.name && link.Target == deckToClose);
+                    if (dgmlModel.Links.Exists(link => link.Source == card.name && link.Target == deckNameToFirstCard[deckToClose])) {
+                        var existingLink = dgmlModel.Links.Find(link => link.Source == card.name && link.Target == deckNameToFirstCard[deckToClose]);
                         existingLink.Label = existingLink.Label + " / (Close) " + deckToClose;
-                        dgmlModel.Links.Find(link => link.Source == card.name && link.Target == deckToClose).Stroke = "#D46A6A";
+                        dgmlModel.Links.Find(link => link.Source == card.name && link.Target == deckNameToFirstCard[deckToClose]).Stroke = "#D46A6A";
                     } else {
                         dgmlModel.AddLink(new DGMLWriter.Link(card.name, deckNameToFirstCard[deckToClose], "(Close) " + deckToClose, "#D46A6A"));
                     }

@@ -30,6 +30,13 @@ namespace ReignsModels
             PlayerModel.Instance.ResetOnSystemReady();
         }
 
+        void OnDestroy()
+        {
+            // The score model outlives the game scene; a later game's controller is the only one it calls.
+            ScoreModel.Instance.UnregisterFromAlterScoreCb(AddReelectionParameter);
+            ScoreModel.Instance.UnregisterFromAlterScoreCb(EndTheGame);
+        }
+
         private void AddReelectionParameter(int score)
         {
             if (score == 41 && !DeckModel.Instance.IsRequirementOn("reelection"))

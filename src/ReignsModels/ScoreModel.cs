@@ -4,7 +4,7 @@ using UnityEngine;
 namespace ReignsModels
 {
     /// <summary>
-    /// Kept across scenes as a singleton; assigning Score notifies listeners, while Start sets the
+    /// Kept across scenes as a singleton; assigning Score notifies listeners, while Awake sets the
     /// field directly without notifying.
     /// </summary>
     public class ScoreModel : MonoBehaviour
@@ -32,7 +32,7 @@ namespace ReignsModels
             }
         }
         // Use this for initialization
-        void Start()
+        void Awake()
         {
             if(Instance == null)
             {
@@ -50,6 +50,11 @@ namespace ReignsModels
         public void RegisterToAlterScoreCb(Action<int> callback)
         {
             alterScore += callback;
+        }
+
+        public void UnregisterFromAlterScoreCb(Action<int> callback)
+        {
+            alterScore -= callback;
         }
 
         public Boolean IsReelectionPeriod() {

@@ -25,6 +25,8 @@ namespace ReignsModels {
             }
         }
         void Update() {
+            // A copy destroyed in Start still gets this frame's Update, and must not wire the canvas too.
+            if (Instance != this) return;
             // Runs once per new canvas; each new canvas gets its listeners and sound toggle icons
             // set up from the current mute flags.
             if (canvas == null) {

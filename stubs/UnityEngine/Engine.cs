@@ -1,6 +1,6 @@
-// Stand-in for the engine's player loop: scenes, Awake/Start/Update, coroutines, Invoke, tweens,
-// animation events, deferred Destroy, input and the output a person would see or hear. The host
-// (example/) registers the scene builders and drives frames through this class.
+// Stand-in for the engine's player loop: scenes, Awake/Start/Update/OnDestroy, coroutines, Invoke,
+// tweens, animation events, deferred Destroy, input and the output a person would see or hear. The
+// host (example/) registers the scene builders and drives frames through this class.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -92,7 +92,7 @@ namespace UnityEngine
                 Call(b, "Start");
             }
             foreach (var b in behaviours)
-                if (b.started && b.isActiveAndEnabled && !b.gameObject.pendingDestroy && !b.dead) Call(b, "Update");
+                if (b.started && b.isActiveAndEnabled && !b.dead) Call(b, "Update");
 
             foreach (var r in routines.ToList())
             {
@@ -187,6 +187,7 @@ namespace UnityEngine
             if (go.dead) return;
             Walk(go.transform, t =>
             {
+                t.gameObject.components.OfType<MonoBehaviour>().ToList().ForEach(c => Call(c, "OnDestroy"));
                 t.gameObject.dead = true;
                 t.gameObject.components.ForEach(c => c.dead = true);
             });

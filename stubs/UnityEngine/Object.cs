@@ -84,7 +84,14 @@ namespace UnityEngine
 
     public class Component : Object
     {
-        public GameObject gameObject { get; internal set; }
+        GameObject owner;
+
+        /// <summary>Throws once the component is destroyed, as the engine does.</summary>
+        public GameObject gameObject
+        {
+            get => dead ? throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed") : owner;
+            internal set => owner = value;
+        }
         public Transform transform => gameObject.transform;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
@@ -182,6 +189,11 @@ namespace UnityEngine
     }
 
     public sealed class Coroutine { }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
 
     public sealed class WaitForSeconds
     {
